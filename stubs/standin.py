@@ -41,8 +41,9 @@ def row(item, now):
              f'<a href="http://openuser.auctions.yahoo.co.jp/jp/user/{item["seller"]}">{item["seller"]}</a></small></td>'
              f'<td align=right nowrap>{item["price"]:,} 円</td><td align=center>{bids}</td>'
              f'<td align=center nowrap>{time_left(end_of(item, now), now)}')
-    # GET_kensaku takes a row as at most 700 characters up to "</td></tr><tr BGCOLOR", the farthest
-    # it reaches: padded to 400, a row ends within reach but the next one does not.
+    # GET_kensaku takes a row as at most 700 characters up to the farthest "</td></tr><tr BGCOLOR",
+    # the start of the next row included: so a separator row follows each item, and an item padded
+    # to 400 ends within reach while the next item does not.
     return f'<tr BGCOLOR="#ffffff">{cells.ljust(400)}</td></tr><tr BGCOLOR="#cccccc"><th colspan=4></th></tr>\n'
 
 
@@ -50,7 +51,7 @@ def search_page(host, q):
     word, cat, first = q.get("p", ""), int(q.get("auccat") or 0), int(q.get("b") or 1)
     hits = [i for i in DATA["items"] if word in i["title"] and cat in (0, i["cat"])]
     now = datetime.datetime.now()
-    rows = "".join(row(i, now) for i in (hits[first - 1:first - 1 + PER_PAGE]))
+    rows = "".join(row(i, now) for i in hits[first - 1:first - 1 + PER_PAGE])
     pages = max(1, -(-len(hits) // PER_PAGE))
     more = ""
     if first - 1 + PER_PAGE < len(hits):
