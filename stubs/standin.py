@@ -113,7 +113,7 @@ class Handler(BaseHTTPRequestHandler):
     def do_GET(self):
         url = urllib.parse.urlsplit(self.path)
         host, path = url.hostname or "", url.path
-        encoding = "euc_jp"
+        charset = "EUC-JP"
         q = {k: v[0] for k, v in urllib.parse.parse_qs(url.query, keep_blank_values=True, encoding="euc_jp").items()}
         kind, body = "text/html", None
         if host.startswith("search") and host.endswith(".auctions.yahoo.co.jp"):
@@ -124,16 +124,16 @@ class Handler(BaseHTTPRequestHandler):
             body = rating_page(q.get("userID", ""))
         elif host == "www.aucfan.com" and path == "/search_api":
             kind, body = "text/plain", market_price(q)
-        elif host == "home.example" and path == "/auct/Zalbenex_yori.htm" and os.path.exists(NOTICE):
-            encoding = "shift_jis"
+        elif host == "home.example" and path == "/auct/Zalbenex_yori.htm":
+            charset = "Shift_JIS"
             with open(NOTICE, encoding="utf-8") as f:
                 body = f.read()
         if body is None:
             self.send_error(404)
             return
-        data = body.encode(encoding)
+        data = body.encode(charset)
         self.send_response(200)
-        self.send_header("Content-Type", f"{kind}; charset={'Shift_JIS' if encoding == 'shift_jis' else 'EUC-JP'}")
+        self.send_header("Content-Type", f"{kind}; charset={charset}")
         self.send_header("Content-Length", str(len(data)))
         self.end_headers()
         self.wfile.write(data)
