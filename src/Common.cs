@@ -112,8 +112,14 @@ namespace kensau
             // existing file.
             TextWriter writer = new StreamWriter(@"./config_m.xml");  //保存場所
 
-            serializer.Serialize(writer, x);  //xの値をXMLシリアライズ
-            writer.Close();
+            try
+            {
+                serializer.Serialize(writer, x);  //xの値をXMLシリアライズ
+            }
+            finally
+            {
+                writer.Close();
+            }
 
             // An empty message skips the confirmation dialog, so callers can save silently.
             if (s != "")
@@ -187,36 +193,36 @@ namespace kensau
         /// </summary>
         internal static string Ken_soufu(string h)
         {
-            if (h.IndexOf("定形外") > 0)
+            if (h.IndexOf("定形外") >= 0)
             {
                 return "定形外郵便";
             }
-            if (h.IndexOf("ヤマト") > 0 || h.IndexOf("黒猫") > 0)
+            if (h.IndexOf("ヤマト") >= 0 || h.IndexOf("黒猫") >= 0)
             {
                 return "黒猫ヤマト宅急便";
             }
-            if (h.IndexOf("ゆうパック") > 0 || h.IndexOf("ゆうパック") > 0 || h.IndexOf("ゆうぱっく") > 0)
+            if (h.IndexOf("ゆうパック") >= 0 || h.IndexOf("ゆうパック") >= 0 || h.IndexOf("ゆうぱっく") >= 0)
             {
                 return "ゆうパック";
             }
-            if (h.IndexOf("ペリカン") > 0 || h.IndexOf("日通") > 0)
+            if (h.IndexOf("ペリカン") >= 0 || h.IndexOf("日通") >= 0)
             {
                 return "日通ペリカン便";
             }
-            if (h.IndexOf("佐川急便") > 0)
+            if (h.IndexOf("佐川急便") >= 0)
             {
                 return "佐川急便";
             }
-            if (h.IndexOf("冊子小包") > 0)
+            if (h.IndexOf("冊子小包") >= 0)
             {
                 return "冊子小包";
             }
 
-            if (h.IndexOf("書留") > 0)
+            if (h.IndexOf("書留") >= 0)
             {
                 return "書留郵便";
             }
-            if (h.IndexOf("普通郵便") > 0)
+            if (h.IndexOf("普通郵便") >= 0)
             {
                 return "普通郵便";
             }
@@ -230,39 +236,39 @@ namespace kensau
         /// </summary>
         internal static string Ken_harai(string h)
         {
-            if (h.IndexOf("Yahoo!ペイメント") > 0)
+            if (h.IndexOf("Yahoo!ペイメント") >= 0)
             {
                 return "Yahoo!ペイメント";
             }
-            if (h.IndexOf("ジャパンネットバンク") > 0)
+            if (h.IndexOf("ジャパンネットバンク") >= 0)
             {
                 return "ジャパンネットバンク";
             }
 
-            if (h.IndexOf("イーバンク銀行") > 0)
+            if (h.IndexOf("イーバンク銀行") >= 0)
             {
                 return "1";
             }
 
-            if (h.IndexOf("銀行振込") > 0)
+            if (h.IndexOf("銀行振込") >= 0)
             {
                 return "銀行振込";
             }
 
-            if (h.IndexOf("郵便振替") > 0)
+            if (h.IndexOf("郵便振替") >= 0)
             {
                 return "郵便振替";
             }
 
-            if (h.IndexOf("現金書留") > 0)
+            if (h.IndexOf("現金書留") >= 0)
             {
                 return "現金書留";
             }
-            if (h.IndexOf("商品代引") > 0)
+            if (h.IndexOf("商品代引") >= 0)
             {
                 return "商品代引";
             }
-            if (h.IndexOf("商品券") > 0 || h.IndexOf("金券") > 0)
+            if (h.IndexOf("商品券") >= 0 || h.IndexOf("金券") >= 0)
             {
                 return "金券";
             }
@@ -276,8 +282,14 @@ namespace kensau
             FileStream fs = new FileStream(fn, FileMode.Create);
             XmlTextWriter sw = new XmlTextWriter(fs, Encoding.UTF8);
             sw.Formatting = Formatting.Indented;
-            dset.WriteXml(sw);
-            sw.Close();
+            try
+            {
+                dset.WriteXml(sw);
+            }
+            finally
+            {
+                sw.Close();
+            }
         }
 
         internal static void X_load(DataSet l_dset, string fn)
@@ -287,13 +299,19 @@ namespace kensau
             // With no resolver, external DTDs and entities referenced by the file are not fetched
             // while loading.
             sr.XmlResolver = null;
-            l_dset.ReadXml(sr);
-            sr.Close();
+            try
+            {
+                l_dset.ReadXml(sr);
+            }
+            finally
+            {
+                sr.Close();
+            }
         }
 
         /// <summary>
         /// Busy-waits while pumping the message loop so the form keeps repainting and handling
-        /// input. It compares only the Seconds component of the elapsed time.
+        /// input until t seconds have passed.
         /// </summary>
         internal static void sleep(int t)
         {
@@ -303,7 +321,7 @@ namespace kensau
             {
                 ts = System.DateTime.Now.Subtract(st);
                 System.Windows.Forms.Application.DoEvents();
-            } while (ts.Seconds < t);
+            } while (ts.TotalSeconds < t);
         }
 
     }

@@ -228,10 +228,14 @@ namespace kensau
             FileStream fsobj = new FileStream(fn, FileMode.Create);
             XmlTextWriter xwobj = new XmlTextWriter(fsobj, Encoding.UTF8);
             xwobj.Formatting = Formatting.Indented;
-            // The stream is released only through the writer's Close, so an exception in WriteXml
-            // leaves the file open.
-            dset.WriteXml(xwobj);
-            xwobj.Close();
+            try
+            {
+                dset.WriteXml(xwobj);
+            }
+            finally
+            {
+                xwobj.Close();
+            }
         }
 
         //XMLを変数にロードするための基本的なファイルIO
@@ -241,8 +245,14 @@ namespace kensau
             // l_dset already holds.
             FileStream fsobj = new FileStream(fn, FileMode.Open);
             XmlTextReader trobj = new XmlTextReader(fsobj);
-            l_dset.ReadXml(trobj);
-            trobj.Close();
+            try
+            {
+                l_dset.ReadXml(trobj);
+            }
+            finally
+            {
+                trobj.Close();
+            }
         }
 
         internal static string Zalbenex_yori()
@@ -307,10 +317,8 @@ namespace kensau
         {
             string str1;
 
-            // This does not divide. It joins the quotient and the remainder as text. Example: a =
-            // 7, b = 2 gives "3.1", which is 3.1, not 3.5. If b is 0, this throws
-            // DivideByZeroException.
-            str1 = Convert.ToString(a / b) + "." + Convert.ToString(a % b);
+            // The ratio a / b. Example: a = 7, b = 2 gives 3.5.
+            str1 = Convert.ToString((double)a / b);
 
             return Convert.ToDouble(str1);
         }
@@ -356,7 +364,7 @@ namespace kensau
 
 
             //希望落札価格をスカレイピングする
-            Regex r_soku = new Regex(@"希望落札価格：</B></TD>.* 円</B>");
+            Regex r_soku = new Regex(@"希望落札価格：</B></TD>.*? 円</B>");
             Match soku = r_soku.Match(c);
 
             //当初の値段をスカレイピングする
@@ -462,9 +470,11 @@ namespace kensau
             old.soku = (soku.Value).Replace(@"希望落札価格：</B></TD><TD bgColor=#ffffcc><B>", "").Replace(@"円</B>", "").Replace(",", "");
             old.pri = (pri.Value).Replace(@"現在の価格：</TD><TD><B>", "").Replace(@"円", "").Replace(",", "");
             old.kaisi = (kaisi.Value).Replace(@"開始価格：</TD><TD>", "").Replace(@"円", "").Replace(",", "");
-            // This throws FormatException when the current price or start price was not found,
-            // because the empty string cannot be converted.
-            old.hi = Getdata.suu(Convert.ToInt32(old.pri), Convert.ToInt32(old.kaisi));
+            // hi stays 0 when the current price or start price was not found.
+            if (old.pri != "" && old.kaisi != "")
+            {
+                old.hi = Getdata.suu(Convert.ToInt32(old.pri), Convert.ToInt32(old.kaisi));
+            }
             if (old.soku == "")
             {
                 old.soku = "0";
@@ -521,8 +531,7 @@ namespace kensau
             string hito = "";
             string plus = "";
             string plus_int = "";
-            // csstr keeps the last split. A row with no title link reuses the previous row's
-            // values, or null on the first row.
+            // A row with no title link gets an empty ID and title.
             string[] csstr = new string[50];
 
             WebClient client = new WebClient();
@@ -532,9 +541,8 @@ namespace kensau
             streamReader.Close();
             stream.Close();
 
-            // A row ends at the start of the next row, so the last row on a page is not matched.
-            // The row is also capped at 700 characters.
-            Regex r = new Regex(@"(<tr BGCOLOR=""#ffffff"">|<tr BGCOLOR=""#ffff99"">).{0,700}</td></tr><tr BGCOLOR");
+            // A row ends at the farthest "</td></tr>" within 700 characters of its start.
+            Regex r = new Regex(@"(<tr BGCOLOR=""#ffffff"">|<tr BGCOLOR=""#ffff99"">).{0,700}</td></tr>");
             Regex r_sousyou = new Regex(@"http://page[.a-z0-9/]+[0-9]+");
             Regex r_kasempu = new Regex(@"\w\d+"">.{0,85}</a>");
             Regex r_roku = new Regex(@"<a href=[!-z]+次");
@@ -561,7 +569,7 @@ namespace kensau
                 {
                     gazou = "";
                 }
-                csstr = a.Value.Split('>');
+                csstr = a.Success ? a.Value.Split('>') : new string[] { "", "" };
 
                 if (csstr.Length >= 2)
                 {
@@ -666,9 +674,11 @@ namespace kensau
             }
             catch
             {
-                // After the warning, the code still goes on. WebResponse is null at that point, so
-                // the next line throws.
+                // After the warning, every field comes back empty.
                 System.Windows.Forms.MessageBox.Show("指定した Web ページが応答していません！\nこの原因は回線が混雑しているかデーター供給元のサーバーがダウンしているかです。しばらく経ってからアクセスしてみてください。なお、本ソフトはデーター供給元のデーターを使用しております。ヘルプにも記載しているとおり、サービスに永続性が保証されているわけではないことから、サーバーが復旧しない限り本ソフトの落札相場検索はできません。\n\n本ソフトは現状での利用をしていただいている関係上、復旧がなされない限り、この件については対応が困難であることをご了承ください。", "ダウンエラーメッセージ", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                s_Ydata.result = ""; s_Ydata.status = ""; s_Ydata.ctime = "";
+                s_Ydata.interval = ""; s_Ydata.paging = ""; s_Ydata.hit = "";
+                return s_Ydata;
             }
             StreamReader sr = new StreamReader(WebResponse.GetResponseStream(), Encoding.GetEncoding("EUC-JP"));
 

@@ -40,7 +40,7 @@ namespace kensau
                 // events, including re-entrant clicks, can run during it.
                 Application.DoEvents();
             }
-            while (ts.Seconds < t);
+            while (ts.TotalSeconds < t);
         }
 
         //商品データ
@@ -59,8 +59,8 @@ namespace kensau
             public string saira;
             public string sou;
             /// <summary>
-            /// hi comes from Getdata.suu, so it holds quotient and remainder joined as text, not a
-            /// true ratio.
+            /// hi is the current price over the start price, from Getdata.suu; 0 when either price
+            /// was not found.
             /// </summary>
             public double hi;
             public int lng;

@@ -41,10 +41,9 @@ def row(item, now):
              f'<a href="http://openuser.auctions.yahoo.co.jp/jp/user/{item["seller"]}">{item["seller"]}</a></small></td>'
              f'<td align=right nowrap>{item["price"]:,} 円</td><td align=center>{bids}</td>'
              f'<td align=center nowrap>{time_left(end_of(item, now), now)}')
-    # GET_kensaku takes a row as at most 700 characters up to the farthest "</td></tr><tr BGCOLOR",
-    # the start of the next row included: so a separator row follows each item, and an item padded
-    # to 400 ends within reach while the next item does not.
-    return f'<tr BGCOLOR="#ffffff">{cells.ljust(400)}</td></tr><tr BGCOLOR="#cccccc"><th colspan=4></th></tr>\n'
+    # GET_kensaku takes a row as at most 700 characters up to the farthest "</td></tr>": an item
+    # padded to 400 ends within reach while the next item does not.
+    return f'<tr BGCOLOR="#ffffff">{cells.ljust(400)}</td></tr>\n'
 
 
 def search_page(host, q):

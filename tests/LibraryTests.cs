@@ -66,7 +66,7 @@ public class LibraryTests
         Assert.Equal(0, d.waru);
         Assert.Equal("　12月20日 21時00分", d.date);
         Assert.Equal(new[] { "12000 ", "20000 ", "8000 ", "3 ", "1" }, new[] { d.pri, d.soku, d.kaisi, d.ken, d.kazu });
-        Assert.Equal(1.4, d.hi);
+        Assert.Equal(1.5, d.hi);
         Assert.Equal(new[] { "東京都", "b1000001", "http://www.example.jp/tanaka/shop.html" }, new[] { d.tiki, d.id, d.mail });
         Assert.Equal(16, d.lng);
         Assert.Equal("○×××○", d.entyo + d.saira + d.sou + d.esu + d.hiki);
@@ -83,7 +83,9 @@ public class LibraryTests
         Assert.Equal("0", d.soku);
         Assert.Equal("-", d.tiki);
         Assert.Equal("×○○○×", d.entyo + d.saira + d.sou + d.esu + d.hiki);
-        Assert.Throws<FormatException>(() => Getdata.Y_data(html.Replace("現在の価格", ""), 0));
+        d = Getdata.Y_data(html.Replace("現在の価格", ""), 0);
+        Assert.Equal("", d.pri);
+        Assert.Equal(0, d.hi);
     }
 
     [Fact]
@@ -92,6 +94,8 @@ public class LibraryTests
         Assert.Equal("定形外郵便", Common.Ken_soufu("発送：ヤマト、定形外"));
         Assert.Equal("黒猫ヤマト宅急便", Common.Ken_soufu("発送：黒猫、普通郵便"));
         Assert.Equal("", Common.Ken_soufu("発送：手渡し"));
+        Assert.Equal("ゆうパック", Common.Ken_soufu("ゆうパック（着払い）"));
+        Assert.Equal("郵便振替", Common.Ken_harai("郵便振替のみ"));
         Assert.Equal("1", Common.Ken_harai("支払：銀行振込、イーバンク銀行"));
         Assert.Equal("金券", Common.Ken_harai("支払：商品券"));
         Assert.Equal("", Common.Ken_harai("支払：相談"));

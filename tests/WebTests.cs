@@ -52,6 +52,9 @@ public class WebTests
                 + "</td></tr><tr BGCOLOR=\"#cccccc\"></tr>", Encoding.GetEncoding("EUC-JP"));
             Assert.Equal("\n\n0\t1000 \t" + c[1] + "\tb1\t本\t\t\n", Getdata.GET_kensaku(new Uri(file).AbsoluteUri).total);
         }
+        // A row with no title link.
+        File.WriteAllText(file, "<tr BGCOLOR=\"#ffffff\"><td>本</td><td nowrap>1,000 円</td><td nowrap>5時間</td></tr><tr BGCOLOR=\"#cccccc\"></tr>", Encoding.GetEncoding("EUC-JP"));
+        Assert.Equal("\n\n0\t1000 \t0日05時間00分\t\t\t\t\n", Getdata.GET_kensaku(new Uri(file).AbsoluteUri).total);
         File.Delete(file);
     }
 
@@ -90,8 +93,10 @@ public class WebTests
     public void Search_warns_when_the_server_does_not_answer()
     {
         TextBox box = new TextBox();
+        K_Common.getdata price = new K_Common.getdata();
         Through(1, () => Assert.Equal("ダウンエラーメッセージ", LibraryTests.Answer(DialogResult.OK,
-            () => Assert.Throws<NullReferenceException>(() => Getdata.search("0", "本", box, box, "1", "", "")))));
+            () => price = Getdata.search("0", "本", box, box, "1", "", ""))));
+        Assert.Equal(new[] { "", "", "" }, new[] { price.status, price.hit, price.result });
     }
 
     [Fact]
