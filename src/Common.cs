@@ -136,7 +136,7 @@ namespace kensau
         {
             IHTMLDocument3 html_doc = b.Document as IHTMLDocument3;
             string html = html_doc.documentElement.outerHTML;
-            return html = html.Replace("\r\n", "");
+            return html.Replace("\r\n", "");
         }
 
         /// <summary>

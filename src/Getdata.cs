@@ -74,7 +74,7 @@ namespace kensau
 
             // Only whole days and hours are counted and minutes are dropped. Example: 1 day 5
             // hours 50 minutes gives 29.
-            S = Convert.ToDouble(ts.Days) * 24 + Convert.ToDouble(ts.Hours);
+            S = ts.Days * 24 + ts.Hours;
             // A negative result means the end time fell past New Year, so kara is parsed again
             // with next year and the span is measured again.
             if (S < 0)
@@ -84,7 +84,7 @@ namespace kensau
 
                 ts = Dsoto - dt;
 
-                S = Convert.ToDouble(ts.Days) * 24 + Convert.ToDouble(ts.Hours);
+                S = ts.Days * 24 + ts.Hours;
             }
 
             return S;
@@ -263,8 +263,7 @@ namespace kensau
                 string data;
                 string webdata = "";
                 HttpWebRequest Web = WebRequest.Create("http://home.example/auct/Zalbenex_yori.htm") as HttpWebRequest;
-                HttpWebResponse WebResponse = null;
-                WebResponse = Web.GetResponse() as HttpWebResponse;
+                HttpWebResponse WebResponse = Web.GetResponse() as HttpWebResponse;
                 StreamReader sr = new StreamReader(WebResponse.GetResponseStream(), Encoding.GetEncoding("Shift_JIS"));
                 data = sr.ReadToEnd();
                 sr.Close();
@@ -277,15 +276,14 @@ namespace kensau
                     // own. The match is case-sensitive, so lowercase tags stay in the text.
                     data = Regex.Replace(data, a, "");
                     data = Regex.Replace(data, "<BR>", "\r\n");
-                    webdata = (data).ToString();
+                    webdata = data;
                 }
 
                 return webdata;
             }
             catch
             {
-                string error = "";
-                return error;
+                return "";
             }
         }
 
@@ -315,12 +313,8 @@ namespace kensau
 
         internal static double suu(int a, int b)
         {
-            string str1;
-
             // The ratio a / b. Example: a = 7, b = 2 gives 3.5.
-            str1 = Convert.ToString((double)a / b);
-
-            return Convert.ToDouble(str1);
+            return (double)a / b;
         }
 
         //商品データを取ってくる関数
@@ -410,7 +404,7 @@ namespace kensau
             // lng is the count of characters left in the seller-info block after removing ASCII,
             // the phone labels and both kinds of space. That leaves roughly the length of its
             // non-ASCII text.
-            old.lng = Convert.ToInt32(r_ki.Replace(zyouhou.Value, "").Replace("市外局番", "").Replace("市内局番", "").Replace("電話番号", "").Replace(" ", "").Replace("　", "").Length.ToString());
+            old.lng = r_ki.Replace(zyouhou.Value, "").Replace("市外局番", "").Replace("市内局番", "").Replace("電話番号", "").Replace(" ", "").Replace("　", "").Length;
 
             //メールアドレス
             Regex r_a_mail = new Regex(@"http:\/\/[a-z]+[.]+[a-z./0-9]+(pdf|htm)[l]?");
@@ -532,7 +526,7 @@ namespace kensau
             string plus = "";
             string plus_int = "";
             // A row with no title link gets an empty ID and title.
-            string[] csstr = new string[50];
+            string[] csstr;
 
             WebClient client = new WebClient();
             Stream stream = client.OpenRead(k_url);
@@ -556,7 +550,7 @@ namespace kensau
 
             foreach (Match m in mc)
             {
-                plus = Convert.ToString(m);
+                plus = m.Value;
 
                 Match souin = r_sousyou.Match(plus);
                 Match a = r_kasempu.Match(plus);
@@ -633,8 +627,7 @@ namespace kensau
 
                 // New rows are put in front, so total lists rows in the reverse of page order.
                 // Fields are separated by tabs and each row ends with a tab and then a newline.
-                string aa = hito + "\t" + genka + "\t" + plus_int + "\t" + csstr[0] + "\t" + csstr[1] + "\t" + gazou + "\t\n" + Y_data.total;
-                Y_data.total = aa;
+                Y_data.total = hito + "\t" + genka + "\t" + plus_int + "\t" + csstr[0] + "\t" + csstr[1] + "\t" + gazou + "\t\n" + Y_data.total;
                 plus_int = kanda + kanda1 + "0" + plus_int;
             }
             Match kazua = r_page.Match(s);
@@ -684,7 +677,7 @@ namespace kensau
 
             // The response is a header block, then a blank line, then the body. A reply with no
             // blank line leaves returnStr[1] out of range.
-            string[] returnStr = new System.Text.RegularExpressions.Regex("\n\n").Split(sr.ReadToEnd());
+            string[] returnStr = new Regex("\n\n").Split(sr.ReadToEnd());
 
             sr.Close();
 
