@@ -537,7 +537,6 @@ namespace kensau
 
             // A row ends at the farthest "</td></tr>" within 700 characters of its start.
             Regex r = new Regex(@"(<tr BGCOLOR=""#ffffff"">|<tr BGCOLOR=""#ffff99"">).{0,700}</td></tr>");
-            Regex r_sousyou = new Regex(@"http://page[.a-z0-9/]+[0-9]+");
             Regex r_kasempu = new Regex(@"\w\d+"">.{0,85}</a>");
             Regex r_roku = new Regex(@"<a href=[!-z]+次");
             Regex r_kazu = new Regex(@"[,\d\s]* 円");
@@ -552,7 +551,6 @@ namespace kensau
             {
                 plus = m.Value;
 
-                Match souin = r_sousyou.Match(plus);
                 Match a = r_kasempu.Match(plus);
 
                 if (plus.IndexOf("画像あり") > 0)
@@ -593,16 +591,13 @@ namespace kensau
                 plus_int = plus_int.Replace("nowrap>", "");
                 
                 // The remaining time is padded into a fixed "D日HH時間MM分" shape. Example: "5時間"
-                // becomes "0日05時間00分", and "3分" becomes "0日00時間03分". The a_1, a_2 and a_3 values
-                // are computed but not used.
+                // becomes "0日05時間00分", and "3分" becomes "0日00時間03分".
                 if (plus_int.IndexOf("日") > 0)
                 {
-                    string a_1 = Convert.ToString(Convert.ToInt32(plus_int.Replace("日", "")) * 60 * 60);
                     plus_int = plus_int + kanda1 + kanda2;
                 }
                 else if (plus_int.IndexOf("時間") > 0)
                 {
-                    string a_2 = Convert.ToString(Convert.ToInt32(plus_int.Replace("時間", "")) * 60);
                     if (Convert.ToInt32(plus_int.Replace("時間", "")) >= 10)
                     {
                         plus_int = kanda + plus_int + kanda2;
@@ -614,7 +609,6 @@ namespace kensau
                 }
                 else if (plus_int.IndexOf("分") > 0)
                 {
-                    string a_3 = Convert.ToString(Convert.ToInt32(plus_int.Replace("分", "")));
                     if (Convert.ToInt32(plus_int.Replace("分", "")) >= 10)
                     {
                         plus_int = kanda + kanda1 + plus_int;
@@ -628,7 +622,6 @@ namespace kensau
                 // New rows are put in front, so total lists rows in the reverse of page order.
                 // Fields are separated by tabs and each row ends with a tab and then a newline.
                 Y_data.total = hito + "\t" + genka + "\t" + plus_int + "\t" + csstr[0] + "\t" + csstr[1] + "\t" + gazou + "\t\n" + Y_data.total;
-                plus_int = kanda + kanda1 + "0" + plus_int;
             }
             Match kazua = r_page.Match(s);
             string kazu_t = kazua.Value.Replace("<b>", "").Replace("</b>", "");
