@@ -289,12 +289,12 @@ namespace kensau
 
 
         //出品者の悪い評価の数を取ってくる関数
-        internal static string GET_warui(string id)
+        internal static string GET_warui(string url)
         {
-            //id = http://rating.auctions.yahoo.co.jp/jp/show/rating?userID="id"1日評価の悪い数を取る
+            //url = http://rating.auctions.yahoo.co.jp/jp/show/rating?userID="id"1日評価の悪い数を取る
             string a = "0";
             WebClient client = new WebClient();
-            Stream stream = client.OpenRead(id);
+            Stream stream = client.OpenRead(url);
             StreamReader streamReader = new StreamReader(stream, Encoding.GetEncoding("EUC-JP"));
             // Newlines are removed first so the pattern below can match across what were separate
             // lines.
@@ -514,17 +514,17 @@ namespace kensau
         {
             K_Common.Ydata Y_data;
             Y_data.total = ""; Y_data.url = ""; Y_data.fl = true;
-            string kanda = "0日";
-            string kanda1 = "00時間";
-            string kanda2 = "00分";
+            string zero_days = "0日";
+            string zero_hours = "00時間";
+            string zero_minutes = "00分";
 
 
             string gazou = "";
-            string kensuu = "";
+            string kakaku = "";
             string genka = "";
             string hito = "";
             string plus = "";
-            string plus_int = "";
+            string time_left = "";
             // A row with no title link gets an empty ID and title.
             string[] csstr;
 
@@ -537,12 +537,12 @@ namespace kensau
 
             // A row ends at the farthest "</td></tr>" within 700 characters of its start.
             Regex r = new Regex(@"(<tr BGCOLOR=""#ffffff"">|<tr BGCOLOR=""#ffff99"">).{0,700}</td></tr>");
-            Regex r_kasempu = new Regex(@"\w\d+"">.{0,85}</a>");
-            Regex r_roku = new Regex(@"<a href=[!-z]+次");
+            Regex r_link = new Regex(@"\w\d+"">.{0,85}</a>");
+            Regex r_next = new Regex(@"<a href=[!-z]+次");
             Regex r_kazu = new Regex(@"[,\d\s]* 円");
-            Regex r_kozu = new Regex(@"[0-9]+</A></b></td>");
+            Regex r_bids = new Regex(@"[0-9]+</A></b></td>");
             Regex r_page = new Regex(@"<b>[\d]+</b>ページ中<b>[\d]+</b>ページ目を表示（合計：[\d]+点）");
-            Regex r_orosi = new Regex(@"(nowrap>|nowrap><FONT COLOR=RED>|nowrap><FONT COLOR=RED><B>)[\d\s]+(分|時間|日)");
+            Regex r_left = new Regex(@"(nowrap>|nowrap><FONT COLOR=RED>|nowrap><FONT COLOR=RED><B>)[\d\s]+(分|時間|日)");
 
 
             MatchCollection mc = r.Matches(s);
@@ -551,7 +551,7 @@ namespace kensau
             {
                 plus = m.Value;
 
-                Match a = r_kasempu.Match(plus);
+                Match a = r_link.Match(plus);
 
                 if (plus.IndexOf("画像あり") > 0)
                 {
@@ -570,63 +570,63 @@ namespace kensau
                 }
 
                 Match kazu = r_kazu.Match(plus);
-                kensuu = kazu.Value.Replace(@"<b>", "");
+                kakaku = kazu.Value.Replace(@"<b>", "");
 
-                genka = kensuu.Replace(",", "").Replace(@"円", "");
+                genka = kakaku.Replace(",", "").Replace(@"円", "");
 
-                Match kaz = r_kozu.Match(plus);
-                hito = kaz.Value.Replace(@"</A></b></td>", "");
+                Match bids = r_bids.Match(plus);
+                hito = bids.Value.Replace(@"</A></b></td>", "");
                 if (hito == "")
                 {
                     hito = "0";
                 }
 
-                Match oro = r_orosi.Match(plus);
-                plus_int = oro.Value;
+                Match left = r_left.Match(plus);
+                time_left = left.Value;
                 //以下整形した後
-                plus_int = plus_int.Replace("<small>", "");
-                plus_int = plus_int.Replace("<b>", "");
-                plus_int = plus_int.Replace("<B>", "");
-                plus_int = plus_int.Replace("<FONT COLOR=RED>", "");
-                plus_int = plus_int.Replace("nowrap>", "");
+                time_left = time_left.Replace("<small>", "");
+                time_left = time_left.Replace("<b>", "");
+                time_left = time_left.Replace("<B>", "");
+                time_left = time_left.Replace("<FONT COLOR=RED>", "");
+                time_left = time_left.Replace("nowrap>", "");
                 
                 // The remaining time is padded into a fixed "D日HH時間MM分" shape. Example: "5時間"
                 // becomes "0日05時間00分", and "3分" becomes "0日00時間03分".
-                if (plus_int.IndexOf("日") > 0)
+                if (time_left.IndexOf("日") > 0)
                 {
-                    plus_int = plus_int + kanda1 + kanda2;
+                    time_left = time_left + zero_hours + zero_minutes;
                 }
-                else if (plus_int.IndexOf("時間") > 0)
+                else if (time_left.IndexOf("時間") > 0)
                 {
-                    if (Convert.ToInt32(plus_int.Replace("時間", "")) >= 10)
+                    if (Convert.ToInt32(time_left.Replace("時間", "")) >= 10)
                     {
-                        plus_int = kanda + plus_int + kanda2;
+                        time_left = zero_days + time_left + zero_minutes;
                     }
                     else
                     {
-                        plus_int = kanda + "0" + plus_int + kanda2;
+                        time_left = zero_days + "0" + time_left + zero_minutes;
                     }
                 }
-                else if (plus_int.IndexOf("分") > 0)
+                else if (time_left.IndexOf("分") > 0)
                 {
-                    if (Convert.ToInt32(plus_int.Replace("分", "")) >= 10)
+                    if (Convert.ToInt32(time_left.Replace("分", "")) >= 10)
                     {
-                        plus_int = kanda + kanda1 + plus_int;
+                        time_left = zero_days + zero_hours + time_left;
                     }
                     else
                     {
-                        plus_int = kanda + kanda1 + "0" + plus_int;
+                        time_left = zero_days + zero_hours + "0" + time_left;
                     }
                 }
 
                 // New rows are put in front, so total lists rows in the reverse of page order.
                 // Fields are separated by tabs and each row ends with a tab and then a newline.
-                Y_data.total = hito + "\t" + genka + "\t" + plus_int + "\t" + csstr[0] + "\t" + csstr[1] + "\t" + gazou + "\t\n" + Y_data.total;
+                Y_data.total = hito + "\t" + genka + "\t" + time_left + "\t" + csstr[0] + "\t" + csstr[1] + "\t" + gazou + "\t\n" + Y_data.total;
             }
             Match kazua = r_page.Match(s);
             string kazu_t = kazua.Value.Replace("<b>", "").Replace("</b>", "");
 
-            Match url1 = r_roku.Match(s);
+            Match url1 = r_next.Match(s);
             string url_n = url1.Value;
             url_n = url_n.Replace("<a href=\"", "");
             url_n = url_n.Replace("\">次", "");
