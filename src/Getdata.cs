@@ -562,12 +562,8 @@ namespace kensau
                     gazou = "";
                 }
                 csstr = a.Success ? a.Value.Split('>') : new string[] { "", "" };
-
-                if (csstr.Length >= 2)
-                {
-                    csstr[0] = csstr[0].Replace("\"", "");
-                    csstr[1] = csstr[1].Replace("</a", "");
-                }
+                csstr[0] = csstr[0].Replace("\"", "");
+                csstr[1] = csstr[1].Replace("</a", "");
 
                 Match kazu = r_kazu.Match(plus);
                 kakaku = kazu.Value.Replace(@"<b>", "");
